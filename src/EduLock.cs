@@ -85,7 +85,7 @@ namespace EduLock
             try
             {
                 using HttpResponseMessage cevap =
-                    await Http.GetAsync(SurumKontrolAdresi);
+                    await Http.GetAsync(Environment.GetEnvironmentVariable("EDULOCK_SURUM_ADRESI") ?? SurumKontrolAdresi);
 
                 if (!cevap.IsSuccessStatusCode)
                 {
@@ -174,10 +174,10 @@ namespace EduLock
                 {
                     cevap.EnsureSuccessStatusCode();
 
-                    await using Stream kaynak =
+                    using Stream kaynak =
                         await cevap.Content.ReadAsStreamAsync();
 
-                    await using FileStream hedef = new(
+                    using FileStream hedef = new(
                         zipYolu,
                         FileMode.Create,
                         FileAccess.Write,

@@ -78,9 +78,8 @@ namespace EduLock
 
         try
         {
-            // This fallback is a relative path, so it resolves against the current working
-            // directory, not the application folder used for the background.
-            string oldYerelLogo = "logo.png";
+            // The fallback is in the application folder, like the background's.
+            string oldYerelLogo = Path.Combine(AppContext.BaseDirectory, "logo.png");
             string logoYolu =
                 File.Exists(GorunumLogoDosyasi)
                     ? GorunumLogoDosyasi
@@ -308,6 +307,7 @@ namespace EduLock
             lblAltTarih.Text = tarihMetni;
 
         SistemAktifSuresiniGuncelle();
+        AgDurumunuGuncelle();
     }
 
     private void SaatiGuncelle()

@@ -37,7 +37,7 @@ namespace EduLock
                     Text = "EduLock - Sistem aktif",
                     Visible = true
                 };
-                eduLockTrayIcon.Click += (_, _) => this.TopMost = true;
+                eduLockTrayIcon.Click += MiniKontrolFormunuGoster;
             }
             if (miniKontrolForm != null && !miniKontrolForm.IsDisposed)
             {
@@ -147,7 +147,7 @@ namespace EduLock
             kapat.FlatAppearance.BorderSize = 0;
             kapat.FlatAppearance.MouseOverBackColor = Color.FromArgb(45, 100, 110, 170);
             kapat.SetBounds(miniKontrolForm.ClientSize.Width - R(62), R(20), R(36), R(32));
-            kapat.Click += (_, _) => this.Close();
+            kapat.Click += (_, _) => miniKontrolForm.Close();
             panel.Controls.Add(kapat);
 
             Button kilitle = ModernControlButonu("🔒  KİLİTLE", Color.FromArgb(150, 16, 46), Color.FromArgb(65, 5, 22), Color.FromArgb(255, 45, 95), 26, 104, 214, 92);
@@ -186,7 +186,7 @@ namespace EduLock
             panel.Controls.Add(ayarIkon);
 
             kilitle.Click += (_, _) => KilidiMobilKomutlaKilitle();
-            gizle.Click += (_, _) => { if (miniKontrolForm != null && !miniKontrolForm.IsDisposed) { miniKontrolForm.Hide(); } KilidiMobilKomutlaAc(); };
+            gizle.Click += (_, _) => { KilidiMobilKomutlaAc(); if (miniKontrolForm != null && !miniKontrolForm.IsDisposed) { miniKontrolForm.Hide(); } };
 
             miniKontrolForm.FormClosed += (_, _) => KilidiMobilKomutlaKilitle();
             miniKontrolForm.Show();

@@ -330,7 +330,7 @@ namespace EduLock
             if (aktifDuyuruToast != null && !aktifDuyuruToast.IsDisposed)
             {
                 aktifDuyuruToast.Close();
-                aktifDuyuruToast.Dispose();
+                aktifDuyuruToast?.Dispose();
                 aktifDuyuruToast = null;
             }
 

@@ -122,18 +122,18 @@ namespace EduLock
                 // The inset uses integer halving (6, 4, 3, 1 before scaling), so each ring's
                 // stroke stays centred inside the panel.
                 int x = O(w / 2);
-                using var halo = gv(new Rectangle(b.X + x, b.Y + x, Math.Max(1, b.Width - x * 2), Math.Max(1, b.Height - x * 2)), O(27));
+                using var halo = YuvarlakDikdortgen(new Rectangle(b.X + x, b.Y + x, Math.Max(1, b.Width - x * 2), Math.Max(1, b.Height - x * 2)), O(27));
                 using var haloKalem = new Pen(Color.FromArgb(Math.Max(10, 44 - w * 2), 160, 45, 255), Math.Max(1, O(w)));
                 e.Graphics.DrawPath(haloKalem, halo);
             }
-            using var yol = gv(b, O(28));
+            using var yol = YuvarlakDikdortgen(b, O(28));
             using var dolgu = new LinearGradientBrush(b, Color.FromArgb(252, 7, 17, 45), Color.FromArgb(252, 2, 7, 22), 90f);
             using var kenar = new Pen(Color.FromArgb(235, 152, 65, 255), Math.Max(1, O(2)));
             e.Graphics.FillPath(dolgu, yol);
             e.Graphics.DrawPath(kenar, yol);
             // The top gloss band fades from faint white to fully transparent downward.
             var ust = new Rectangle(b.X + O(16), b.Y + O(12), b.Width - O(32), O(54));
-            using var ustYol = gv(ust, O(18));
+            using var ustYol = YuvarlakDikdortgen(ust, O(18));
             using var ustDolgu = new LinearGradientBrush(ust, Color.FromArgb(24, 255, 255, 255), Color.FromArgb(0, 255, 255, 255), 90f);
             e.Graphics.FillPath(ustDolgu, ustYol);
             // The divider line sits 62 scaled pixels above the panel bottom.
@@ -272,6 +272,7 @@ namespace EduLock
             };
 
             int sagKart = S(470);
+            qrHost.SetBounds(anaKart.Width - S(32) - sagKart, S(360), sagKart, anaKart.Height - S(392));
             var kodPanel = new Panel
             {
                 Bounds = new Rectangle(S(32), S(190), anaKart.Width - S(64) - sagKart - S(28), S(64)),
@@ -369,7 +370,7 @@ namespace EduLock
 
             var table = new TableLayoutPanel
             {
-                Dock = DockStyle.Fill,
+                Bounds = new Rectangle(S(32), S(360), kodPanel.Width, anaKart.Height - S(392)),
                 ColumnCount = 3,
                 RowCount = 4,
                 Margin = Padding.Empty,

@@ -118,21 +118,21 @@ namespace EduLock
                 // Önceki toast varsa kapat
                 if (aktifDuyuruToast != null && !aktifDuyuruToast.IsDisposed)
                 {
-                    // The old toast is closed before the new one is made. Its FormClosed handler
-                    // runs during Close() and sets the field to null, and the explicit Dispose and
-                    // null that follow repeat that work.
-                    aktifDuyuruToast.Close();
-                    aktifDuyuruToast.Dispose();
+                    // The old toast is closed before the new one is made. The field is cleared
+                    // first, so its FormClosed handler leaves the field alone.
+                    DuyuruToastForm eskiToast = aktifDuyuruToast;
                     aktifDuyuruToast = null;
+                    eskiToast.Close();
+                    eskiToast.Dispose();
                 }
 
                 aktifDuyuruToast = new DuyuruToastForm(mesaj);
 
-                // This handler reads the field when it runs, not the toast it was attached to. If
-                // an older toast closes after a newer one has been assigned, the newer one gets
-                // disposed.
+                // The handler clears the field only while it still holds this toast, so an older
+                // toast closing late never disposes a newer one.
                 aktifDuyuruToast.FormClosed += (s, e) =>
                 {
+                    if (!ReferenceEquals(aktifDuyuruToast, s)) return;
                     try
                     {
                         aktifDuyuruToast?.Dispose();
@@ -243,17 +243,15 @@ namespace EduLock
             vipAnaKart.Controls.Add(vipDurumKart);
 
             lblVipAgSol = VipKartLabel("Ağ Durumu", false);
-            lblVipAgSag = VipKartLabel("Bağlantı Aktif", true);
-            // This label keeps this fixed colour and text. Nothing in this method checks the real
-            // network state.
+            lblVipAgSag = VipKartLabel(agDurumu, true);
+            // The network state is refreshed with the clock (AgDurumunuGuncelle).
             lblVipAgSag.ForeColor = Color.Lime;
 
             lblVipCihazSol = VipKartLabel("Cihaz Adı", false);
             lblVipCihazSag = VipKartLabel("TAHTA-03", true);
 
             lblVipSonSol = VipKartLabel("Son Yönetici Erişimi", false);
-            // The time is taken once when the screen is built, not when the screen is shown.
-            lblVipSonSag = VipKartLabel(DateTime.Now.ToString("HH:mm"), true);
+            lblVipSonSag = VipKartLabel(sonYoneticiErisimi, true);
 
             vipDurumKart.Controls.Add(lblVipAgSol);
             vipDurumKart.Controls.Add(lblVipAgSag);

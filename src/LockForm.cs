@@ -360,7 +360,7 @@ namespace EduLock
             g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
 
             Rectangle r = new Rectangle(S(2), S(2), Math.Max(1, lbl.Width - S(5)), Math.Max(1, lbl.Height - S(5)));
-            using (var path = VipRound(r, S(18)))
+            using (var path = YuvarlakDikdortgen(r, S(18)))
             using (var bg = new System.Drawing.Drawing2D.LinearGradientBrush(r,
                 Color.FromArgb(245, 4, 92, 51),
                 Color.FromArgb(250, 10, 188, 84),
@@ -373,7 +373,7 @@ namespace EduLock
 
             // The highlight covers the top third of the band, with a minimum of 8.
             Rectangle contentR = new Rectangle(r.X + S(10), r.Y + S(5), r.Width - S(20), Math.Max(S(8), r.Height / 3));
-            using (var glassPath = VipRound(contentR, S(12)))
+            using (var glassPath = YuvarlakDikdortgen(contentR, S(12)))
             using (var glass = new SolidBrush(Color.FromArgb(28, 255, 255, 255)))
             {
                 g.FillPath(glass, glassPath);
