@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -18,13 +17,25 @@ namespace EduLock.Tests
     /// </summary>
     internal static class Ui
     {
-        private static readonly BlockingCollection<Action> Kuyruk = new BlockingCollection<Action>();
+        private static readonly Control Kopru;
 
         static Ui()
         {
-            Thread t = new Thread(() => { foreach (Action is_ in Kuyruk.GetConsumingEnumerable()) is_(); }) { IsBackground = true };
+            // İş parçacığı Application.Run içinde kalır ki eşitleme bağlamı kalıcı olsun.
+            Control? kopru = null;
+            using ManualResetEventSlim hazir = new ManualResetEventSlim();
+            Thread t = new Thread(() =>
+            {
+                kopru = new Control();
+                kopru.CreateControl();
+                _ = kopru.Handle;
+                hazir.Set();
+                Application.Run();
+            }) { IsBackground = true };
             t.SetApartmentState(ApartmentState.STA);
             t.Start();
+            hazir.Wait();
+            Kopru = kopru!;
 
             // Sürüm denetimi bu makinede kapalı bir porta gider.
             Environment.SetEnvironmentVariable("EDULOCK_SURUM_ADRESI", "http://127.0.0.1:9/api/Surum/kontrol");
@@ -34,12 +45,12 @@ namespace EduLock.Tests
         {
             Exception? hata = null;
             using ManualResetEventSlim bitti = new ManualResetEventSlim();
-            Kuyruk.Add(() =>
+            Kopru.BeginInvoke(new Action(() =>
             {
                 try { is_(); }
                 catch (Exception e) { hata = e; }
                 finally { bitti.Set(); }
-            });
+            }));
             bitti.Wait();
             if (hata != null) ExceptionDispatchInfo.Capture(hata).Throw();
         }
