@@ -43,38 +43,30 @@ namespace EduLock.Tests
         [Fact]
         public void LisansYokken_LisansSorusuYanitlanir_KomutlarReddedilir()
         {
-            Ui.Calistir(() =>
+            Ui.Ekranda(EduLockRole.Board, null, (form, d) =>
             {
-                Ui.VeriyiTemizle();
-                Ui.Config(EduLockRole.Board);
-                LockForm form = Ui.EkraniAc();
-                using Diyaloglar d = new Diyaloglar();
-                try
-                {
-                    string beklenen = "LISANS|FREE|FREE|0001-01-01|" + CihazKimlikServisi.CihazKimligiAl() + "|9-C";
-                    Assert.Equal(beklenen, Sor(5050));
-                    Assert.Equal(beklenen, Sor(5051));
+                string beklenen = "LISANS|FREE|FREE|0001-01-01|" + CihazKimlikServisi.CihazKimligiAl() + "|9-C";
+                Assert.Equal(beklenen, Sor(5050));
+                Assert.Equal(beklenen, Sor(5051));
 
-                    Gonder(5050, "AC|OGRETMEN|Ayşe");
-                    Gonder(5050, "DUYURU|Toplantı 14:00");
-                    Gonder(5051, "AC|OGRETMEN|Ayşe");
-                    Gonder(5050, "");
-                    Ui.Pompala(800);
-                    Assert.True(form.Visible);
-                    Assert.Equal("Henüz bağlantı yok", Ozel.Al<Label>(form, "lblGuvenlikYetkili").Text);
-                    Assert.False(Ozel.Al<Panel>(form, "panelUstDuyuru").Visible);
+                Gonder(5050, "AC|OGRETMEN|Ayşe");
+                Gonder(5050, "DUYURU|Toplantı 14:00");
+                Gonder(5051, "AC|OGRETMEN|Ayşe");
+                Gonder(5050, "");
+                Ui.Pompala(800);
+                Assert.True(form.Visible);
+                Assert.Equal("Henüz bağlantı yok", Ozel.Al<Label>(form, "lblGuvenlikYetkili").Text);
+                Assert.False(Ozel.Al<Panel>(form, "panelUstDuyuru").Visible);
 
-                    Ozel.Cagir(form, "KilidiMobilKomutlaAc");
-                    Gonder(5050, "KILITLE");
-                    Ui.Pompala(500);
-                    Assert.False(form.Visible);
-                    Assert.Empty(d.Mesajlar);
+                Ozel.Cagir(form, "KilidiMobilKomutlaAc");
+                Gonder(5050, "KILITLE");
+                Ui.Pompala(500);
+                Assert.False(form.Visible);
+                Assert.Empty(d.Mesajlar);
 
-                    // Kullanıcıya gösterilen ret mesajı.
-                    Assert.Equal(false, Ozel.Cagir(form, "YoneticiPaketiKontrol", "Duyuru gönderme", true));
-                    Assert.Equal(new[] { "Duyuru gönderme için Yönetici Paketi lisansı gerekir." }, d.Mesajlar);
-                }
-                finally { Ui.Kapat(form); }
+                // Kullanıcıya gösterilen ret mesajı.
+                Assert.Equal(false, Ozel.Cagir(form, "YoneticiPaketiKontrol", "Duyuru gönderme", true));
+                Assert.Equal(new[] { "Duyuru gönderme için Yönetici Paketi lisansı gerekir." }, d.Mesajlar);
             });
         }
 
@@ -103,13 +95,12 @@ namespace EduLock.Tests
         [Fact]
         public void LisansliykenKomutlarCalisir()
         {
-            Ui.Calistir(() =>
+            try
             {
-                Ui.VeriyiTemizle();
-                Ui.Config(EduLockRole.Board);
-                OrtakVeri.Lisans = new LisansBilgisi { Aktif = true, BitisTarihi = DateTime.Now.AddDays(30), CihazKimligi = CihazKimlikServisi.CihazKimligiAl(), Paket = "YONETICI" };
-                LockForm form = Ui.EkraniAc();
-                try
+                Ui.Ekranda(EduLockRole.Board, () =>
+                {
+                    OrtakVeri.Lisans = new LisansBilgisi { Aktif = true, BitisTarihi = DateTime.Now.AddDays(30), CihazKimligi = CihazKimlikServisi.CihazKimligiAl(), Paket = "YONETICI" };
+                }, (form, d) =>
                 {
                     Panel serit = Ozel.Al<Panel>(form, "panelUstDuyuru");
                     Label seritYazi = Ozel.Al<Label>(form, "lblUstDuyuru");
@@ -148,13 +139,9 @@ namespace EduLock.Tests
                     Gonder(5050, "OTOMASYON|Ders|0|" + B64("MATEMATİK DERSİ BAŞLAMIŞTIR"));
                     Assert.True(Ui.Bekle(() => seritYazi.Text == "DERS BİLGİSİ  •  MATEMATİK DERSİ BAŞLAMIŞTIR"));
                     Assert.True(Ozel.Al<Panel>(form, "panelDersBildirimIkonu").Visible);
-                }
-                finally
-                {
-                    OrtakVeri.Lisans = new LisansBilgisi();
-                    Ui.Kapat(form);
-                }
-            });
+                });
+            }
+            finally { OrtakVeri.Lisans = new LisansBilgisi(); }
         }
     }
 }

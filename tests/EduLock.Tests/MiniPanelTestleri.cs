@@ -17,40 +17,33 @@ namespace EduLock.Tests
         [Fact]
         public void MiniPanel_Kilitle_Gizle_KapatDugmeleri()
         {
-            Ui.Calistir(() =>
+            Ui.Ekranda(EduLockRole.Board, null, (form, d) =>
             {
-                Ui.VeriyiTemizle();
-                Ui.Config(EduLockRole.Board);
-                LockForm form = Ui.EkraniAc();
-                try
-                {
-                    Timer koruma = Ozel.Al<Timer>(form, "gorevCubuguKorumaTimer");
-                    Assert.True(koruma.Enabled);
+                Timer koruma = Ozel.Al<Timer>(form, "gorevCubuguKorumaTimer");
+                Assert.True(koruma.Enabled);
 
-                    Ozel.Cagir(form, "KilidiMobilKomutlaAc");
-                    Form mini = Ozel.Al<Form>(form, "miniKontrolForm");
-                    Assert.True(mini.Visible && !form.Visible && !koruma.Enabled);
+                Ozel.Cagir(form, "KilidiMobilKomutlaAc");
+                Form mini = Ozel.Al<Form>(form, "miniKontrolForm");
+                Assert.True(mini.Visible && !form.Visible && !koruma.Enabled);
 
-                    Dugme(mini, "KİLİTLE").PerformClick();
-                    Assert.True(form.Visible && koruma.Enabled && !mini.Visible);
+                Dugme(mini, "KİLİTLE").PerformClick();
+                Assert.True(form.Visible && koruma.Enabled && !mini.Visible);
 
-                    // GİZLE: panel gizlenir, tahta açık kalır; tepsi simgesi paneli geri getirir.
-                    Ozel.Cagir(form, "KilidiMobilKomutlaAc");
-                    Dugme(mini, "GİZLE").PerformClick();
-                    Ui.Pompala(100);
-                    Assert.False(mini.Visible);
-                    Assert.False(form.Visible);
-                    Ozel.Cagir(form, "MiniKontrolFormunuGoster", form, EventArgs.Empty);
-                    Assert.True(mini.Visible);
+                // GİZLE: panel gizlenir, tahta açık kalır; tepsi simgesi paneli geri getirir.
+                Ozel.Cagir(form, "KilidiMobilKomutlaAc");
+                Dugme(mini, "GİZLE").PerformClick();
+                Ui.Pompala(100);
+                Assert.False(mini.Visible);
+                Assert.False(form.Visible);
+                Ozel.Cagir(form, "MiniKontrolFormunuGoster", form, EventArgs.Empty);
+                Assert.True(mini.Visible);
 
-                    // "—" paneli kapatır; program açık kalır ve tam ekran kilide döner.
-                    Dugme(mini, "—").PerformClick();
-                    Ui.Pompala(100);
-                    Assert.True(mini.IsDisposed);
-                    Assert.False(form.IsDisposed);
-                    Assert.True(form.Visible && koruma.Enabled);
-                }
-                finally { Ui.Kapat(form); }
+                // "—" paneli kapatır; program açık kalır ve tam ekran kilide döner.
+                Dugme(mini, "—").PerformClick();
+                Ui.Pompala(100);
+                Assert.True(mini.IsDisposed);
+                Assert.False(form.IsDisposed);
+                Assert.True(form.Visible && koruma.Enabled);
             });
         }
 

@@ -45,73 +45,65 @@ namespace EduLock.Tests
         [Fact]
         public void QrPenceresi_YanlisKodUyarir_DogruKodAcar()
         {
-            Ui.Calistir(() =>
+            Ui.Ekranda(EduLockRole.Board, null, (form, d) =>
             {
-                Ui.VeriyiTemizle();
-                Ui.Config(EduLockRole.Board);
-                LockForm form = Ui.EkraniAc();
-                using Diyaloglar d = new Diyaloglar();
-                try
+                // Pencere kalıcı açılır; adımlar onun ileti döngüsünde bir zamanlayıcıyla yürür.
+                int adim = 0;
+                string canli = "";
+                Exception? hata = null;
+                using Timer surucu = new Timer { Interval = 100 };
+                surucu.Tick += (_, _) =>
                 {
-                    // Pencere kalıcı açılır; adımlar onun ileti döngüsünde bir zamanlayıcıyla yürür.
-                    int adim = 0;
-                    string canli = "";
-                    Exception? hata = null;
-                    using Timer surucu = new Timer { Interval = 100 };
-                    surucu.Tick += (_, _) =>
+                    Form? popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f != form && f.GetType().Name != "MessageBoxForm");
+                    if (popup == null) return;
+                    try
                     {
-                        Form? popup = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f != form && f.GetType().Name != "MessageBoxForm");
-                        if (popup == null) return;
-                        try
+                        canli = CanliKod("TAHTA-9-C");
+                        Control anaKart = popup.Controls[0];
+                        TableLayoutPanel tuslar = anaKart.Controls.OfType<TableLayoutPanel>().Single();
+                        void Yaz(string kod)
                         {
-                            canli = CanliKod("TAHTA-9-C");
-                            Control anaKart = popup.Controls[0];
-                            TableLayoutPanel tuslar = anaKart.Controls.OfType<TableLayoutPanel>().Single();
-                            void Yaz(string kod)
-                            {
-                                foreach (char c in kod) tuslar.Controls.OfType<Button>().Single(b => b.Text == c.ToString()).PerformClick();
-                            }
-
-                            if (adim == 0)
-                            {
-                                Button giris = anaKart.Controls.OfType<Button>().Single(b => b.Text == "GİRİŞ YAP");
-                                Panel qrHost = anaKart.Controls.OfType<Panel>().Single(p => p.Controls.Count == 1 && p.Controls[0].Controls.OfType<PictureBox>().Any());
-
-                                // QR, tuş takımı ve GİRİŞ YAP birbirini örtmez; hepsi kartın içindedir.
-                                Assert.False(tuslar.Bounds.IntersectsWith(giris.Bounds));
-                                Assert.False(tuslar.Bounds.IntersectsWith(qrHost.Bounds));
-                                Assert.False(qrHost.Bounds.IntersectsWith(giris.Bounds));
-                                Assert.True(anaKart.ClientRectangle.Contains(qrHost.Bounds) && anaKart.ClientRectangle.Contains(tuslar.Bounds));
-                                Assert.True(qrHost.ClientRectangle.Contains(qrHost.Controls[0].Bounds));
-
-                                adim = 1;
-                                Yaz(canli == "123456" ? "654321" : "123456");
-                            }
-                            else if (adim == 1 && d.Mesajlar.Count == 1)
-                            {
-                                // SİL son haneyi siler; altıncı hane girilince giriş kendiliğinden yapılır.
-                                adim = 2;
-                                Yaz(canli.Substring(0, 4) + (canli[4] == '0' ? "1" : "0"));
-                                tuslar.Controls.OfType<Button>().Single(b => b.Text == "SİL").PerformClick();
-                                Yaz(canli.Substring(4));
-                            }
+                            foreach (char c in kod) tuslar.Controls.OfType<Button>().Single(b => b.Text == c.ToString()).PerformClick();
                         }
-                        catch (Exception e)
+
+                        if (adim == 0)
                         {
-                            hata = e;
-                            popup.Close();
-                        }
-                    };
-                    surucu.Start();
+                            Button giris = anaKart.Controls.OfType<Button>().Single(b => b.Text == "GİRİŞ YAP");
+                            Panel qrHost = anaKart.Controls.OfType<Panel>().Single(p => p.Controls.Count == 1 && p.Controls[0].Controls.OfType<PictureBox>().Any());
 
-                    Ozel.Cagir(form, "QrPanel_Click", form, EventArgs.Empty);
-                    Assert.True(Ui.Bekle(() => !form.Visible || hata != null, 15000));
-                    surucu.Stop();
-                    if (hata != null) throw hata;
-                    Assert.Equal(new[] { "QR giriş kodu hatalı veya süresi dolmuş." }, d.Mesajlar);
-                    Assert.True(Ozel.Al<Form>(form, "miniKontrolForm").Visible);
-                }
-                finally { Ui.Kapat(form); }
+                            // QR, tuş takımı ve GİRİŞ YAP birbirini örtmez; hepsi kartın içindedir.
+                            Assert.False(tuslar.Bounds.IntersectsWith(giris.Bounds));
+                            Assert.False(tuslar.Bounds.IntersectsWith(qrHost.Bounds));
+                            Assert.False(qrHost.Bounds.IntersectsWith(giris.Bounds));
+                            Assert.True(anaKart.ClientRectangle.Contains(qrHost.Bounds) && anaKart.ClientRectangle.Contains(tuslar.Bounds));
+                            Assert.True(qrHost.ClientRectangle.Contains(qrHost.Controls[0].Bounds));
+
+                            adim = 1;
+                            Yaz(canli == "123456" ? "654321" : "123456");
+                        }
+                        else if (adim == 1 && d.Mesajlar.Count == 1)
+                        {
+                            // SİL son haneyi siler; altıncı hane girilince giriş kendiliğinden yapılır.
+                            adim = 2;
+                            Yaz(canli.Substring(0, 4) + (canli[4] == '0' ? "1" : "0"));
+                            tuslar.Controls.OfType<Button>().Single(b => b.Text == "SİL").PerformClick();
+                            Yaz(canli.Substring(4));
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        hata = e;
+                        popup.Close();
+                    }
+                };
+                surucu.Start();
+
+                Ozel.Cagir(form, "QrPanel_Click", form, EventArgs.Empty);
+                Assert.True(Ui.Bekle(() => !form.Visible || hata != null, 15000));
+                surucu.Stop();
+                if (hata != null) throw hata;
+                Assert.Equal(new[] { "QR giriş kodu hatalı veya süresi dolmuş." }, d.Mesajlar);
+                Assert.True(Ozel.Al<Form>(form, "miniKontrolForm").Visible);
             });
         }
     }

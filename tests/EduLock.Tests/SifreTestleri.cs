@@ -18,70 +18,55 @@ namespace EduLock.Tests
         [Fact]
         public void AcilCikis_DogruSifreAcar_YanlisVeBosSifreUyariVerir()
         {
-            Ui.Calistir(() =>
+            Ui.Ekranda(EduLockRole.Board, null, (form, d) =>
             {
-                Ui.VeriyiTemizle();
-                Ui.Config(EduLockRole.Board);
-                LockForm form = Ui.EkraniAc();
-                using Diyaloglar d = new Diyaloglar();
-                try
+                foreach (string yanlis in new[] { "1111", "" })
                 {
-                    foreach (string yanlis in new[] { "1111", "" })
-                    {
-                        d.Sifre = yanlis;
-                        Tikla(form, "BtnYetkiliAcma_Click");
-                        Assert.True(form.Visible);
-                    }
-                    Assert.Equal(new[] { "Şifre boş veya hatalı.", "Şifre boş veya hatalı." }, d.Mesajlar);
-
-                    // Vazgeçmek uyarı vermez, kilit kalır.
-                    d.Sifre = null;
+                    d.Sifre = yanlis;
                     Tikla(form, "BtnYetkiliAcma_Click");
                     Assert.True(form.Visible);
-                    Assert.Equal(2, d.Mesajlar.Count);
-
-                    d.Sifre = "9999";
-                    Tikla(form, "BtnYetkiliAcma_Click");
-                    Assert.False(form.Visible);
-                    Assert.True(Ozel.Al<Form>(form, "miniKontrolForm").Visible);
-                    Assert.False(Ozel.Al<Timer>(form, "gorevCubuguKorumaTimer").Enabled);
                 }
-                finally { Ui.Kapat(form); }
+                Assert.Equal(new[] { "Şifre boş veya hatalı.", "Şifre boş veya hatalı." }, d.Mesajlar);
+
+                // Vazgeçmek uyarı vermez, kilit kalır.
+                d.Sifre = null;
+                Tikla(form, "BtnYetkiliAcma_Click");
+                Assert.True(form.Visible);
+                Assert.Equal(2, d.Mesajlar.Count);
+
+                d.Sifre = "9999";
+                Tikla(form, "BtnYetkiliAcma_Click");
+                Assert.False(form.Visible);
+                Assert.True(Ozel.Al<Form>(form, "miniKontrolForm").Visible);
+                Assert.False(Ozel.Al<Timer>(form, "gorevCubuguKorumaTimer").Enabled);
             });
         }
 
         [Fact]
         public void YoneticiGirisi_ErisimZamaniniKaydeder_GenelAyarSifresiSonrakiAcilistaGecer()
         {
-            Ui.Calistir(() =>
+            Ui.Ekranda(EduLockRole.Board, () =>
             {
-                Ui.VeriyiTemizle();
-                Ui.Config(EduLockRole.Board);
                 string klasor = Path.Combine(RoleManager.VeriKlasoru, "Ayarlar");
                 Directory.CreateDirectory(klasor);
                 File.WriteAllText(Path.Combine(klasor, "genel.txt"), "YONETICI\t" + Convert.ToBase64String(Encoding.UTF8.GetBytes("kilit42")) + "\n", Encoding.UTF8);
+            }, (form, d) =>
+            {
+                d.Sifre = "1234";
+                Tikla(form, "BtnYoneticiPaneliAc");
+                Assert.True(form.Visible);
+                Assert.Single(d.Mesajlar);
+                Assert.Equal("Henüz erişim yok", Ozel.Al<Label>(form, "lblVipSonSag").Text);
 
-                LockForm form = Ui.EkraniAc();
-                using Diyaloglar d = new Diyaloglar();
-                try
-                {
-                    d.Sifre = "1234";
-                    Tikla(form, "BtnYoneticiPaneliAc");
-                    Assert.True(form.Visible);
-                    Assert.Single(d.Mesajlar);
-                    Assert.Equal("Henüz erişim yok", Ozel.Al<Label>(form, "lblVipSonSag").Text);
+                d.Sifre = "kilit42";
+                Tikla(form, "BtnYoneticiPaneliAc");
+                Assert.False(form.Visible);
 
-                    d.Sifre = "kilit42";
-                    Tikla(form, "BtnYoneticiPaneliAc");
-                    Assert.False(form.Visible);
-
-                    Ozel.Cagir(form, "KilidiMobilKomutlaKilitle");
-                    Assert.True(form.Visible);
-                    string zaman = DateTime.Now.ToString("dd.MM.yyyy HH:mm");
-                    Assert.Equal(zaman, Ozel.Al<string>(form, "sonYoneticiErisimi"));
-                    Assert.Equal(zaman, Ozel.Al<Label>(form, "lblVipSonSag").Text);
-                }
-                finally { Ui.Kapat(form); }
+                Ozel.Cagir(form, "KilidiMobilKomutlaKilitle");
+                Assert.True(form.Visible);
+                string zaman = DateTime.Now.ToString("dd.MM.yyyy HH:mm");
+                Assert.Equal(zaman, Ozel.Al<string>(form, "sonYoneticiErisimi"));
+                Assert.Equal(zaman, Ozel.Al<Label>(form, "lblVipSonSag").Text);
             });
         }
     }

@@ -92,6 +92,24 @@ namespace EduLock.Tests
             return form;
         }
 
+        /// <summary>
+        /// Veri klasörünü temizler, config yazar (rol verilirse), hazırlığı yapar, ekranı açar,
+        /// işi diyalog yanıtlayıcıyla çalıştırır ve ekranı kapatır.
+        /// </summary>
+        public static void Ekranda(EduLockRole? rol, Action? hazirlik, Action<LockForm, Diyaloglar> is_)
+        {
+            Calistir(() =>
+            {
+                VeriyiTemizle();
+                if (rol != null) Config(rol.Value);
+                hazirlik?.Invoke();
+                LockForm form = EkraniAc();
+                using Diyaloglar d = new Diyaloglar();
+                try { is_(form, d); }
+                finally { Kapat(form); }
+            });
+        }
+
         public static void Kapat(LockForm form)
         {
             using Diyaloglar d = new Diyaloglar();
