@@ -590,7 +590,7 @@ namespace EduLock
 
             lblSonrakiDers.AutoSize = false;
             lblSonrakiDers.TextAlign = ContentAlignment.MiddleCenter;
-            lblSonrakiDers.Font = new Font("Segoe UI", 14f, FontStyle.Bold);
+            FontuGuvenliAta(lblSonrakiDers, new Font("Segoe UI", 14f, FontStyle.Bold));
             lblSonrakiDers.SetBounds(40, 18, panelAltBar.Width - 320, 58);
             lblSonrakiDers.ForeColor = Color.FromArgb(240, 240, 240);
             lblSonrakiDers.Visible = false;

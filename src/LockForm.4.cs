@@ -237,7 +237,7 @@ namespace EduLock
                                             komut = komut.Trim();
                                             if (komut == "LISANS?")
                                             {
-                                                using StreamWriter writer = new StreamWriter(stream, Encoding.UTF8);
+                                                using StreamWriter writer = new StreamWriter(stream, new UTF8Encoding(false));
                                                 writer.AutoFlush = true;
                                                 await writer.WriteLineAsync(LisansCevabiOlustur());
                                                 return;

@@ -67,7 +67,7 @@ namespace EduLock
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Komut dinleyici başlatılamadı: " + ex.Message);
+                if (!IsDisposed) MessageBox.Show("Komut dinleyici başlatılamadı: " + ex.Message);
             }
         }
         private void KomutuIsle(string komut)
@@ -286,8 +286,11 @@ namespace EduLock
             string temiz = deger.Trim();
             try
             {
+                // Çözülen değer geçerli UTF-8 yazı değilse alan düz yazıdır (örn. "Ders", "Evet").
                 byte[] bytes = Convert.FromBase64String(temiz);
-                return Encoding.UTF8.GetString(bytes).Trim();
+                string metin = new UTF8Encoding(false, true).GetString(bytes).Trim();
+                if (metin.Any(char.IsControl)) throw new FormatException();
+                return metin;
             }
             catch
             {

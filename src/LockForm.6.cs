@@ -182,9 +182,9 @@ namespace EduLock
                 using var halo = new Pen(Color.FromArgb(55, 125, 0, 255), S(9));
                 // The halo and grid rings are inset 6 and 20 scaled pixels, each with a slightly
                 // smaller corner radius, so they nest inside the outer border.
-                pe.Graphics.DrawPath(halo, YuvarlakDikdortgen(new Rectangle(S(6), S(6), anaKart.Width - S(13), anaKart.Height - S(13)), S(32)));
+                using (var haloYol = YuvarlakDikdortgen(new Rectangle(S(6), S(6), anaKart.Width - S(13), anaKart.Height - S(13)), S(32))) pe.Graphics.DrawPath(halo, haloYol);
                 using var gridPen = new Pen(Color.FromArgb(100, 95, 210, 255), S(1));
-                pe.Graphics.DrawPath(gridPen, YuvarlakDikdortgen(new Rectangle(S(20), S(20), anaKart.Width - S(41), anaKart.Height - S(41)), S(25)));
+                using (var gridYol = YuvarlakDikdortgen(new Rectangle(S(20), S(20), anaKart.Width - S(41), anaKart.Height - S(41)), S(25))) pe.Graphics.DrawPath(gridPen, gridYol);
             };
 
             var qrKart = new Panel { BackColor = Color.White };
@@ -207,6 +207,7 @@ namespace EduLock
                 BackColor = Color.White,
                 Margin = Padding.Empty
             };
+            bilgi.Item1.Dispose();
             qrKart.Controls.Add(picQr);
 
             var qrHost = new Panel { BackColor = Color.Transparent };
@@ -338,6 +339,7 @@ namespace EduLock
                     Padding = Padding.Empty
                 };
                 b.FlatAppearance.BorderSize = 0;
+                b.Disposed += (ss, ee) => b.Font.Dispose();
                 b.Paint += (ss, pe) =>
                 {
                     pe.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
@@ -484,8 +486,9 @@ namespace EduLock
                 }
             };
             // The dialog is modal to the lock form. The using declaration disposes the popup when
-            // this method exits.
+            // this method exits; the QR copy is disposed here.
             popup.ShowDialog(this);
+            picQr.Image.Dispose();
         }
     }
 }

@@ -44,6 +44,8 @@ namespace EduLock
                 foreach (ZipArchiveEntry giris in arsiv.Entries)
                 {
                     string hedef = Path.GetFullPath(Path.Combine(kok, giris.FullName));
+                    if (!hedef.StartsWith(kok.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                        throw new IOException("Zip girdisi hedef klasörün dışına çıkıyor: " + giris.FullName);
 
                     if (string.IsNullOrEmpty(giris.Name))
                     {

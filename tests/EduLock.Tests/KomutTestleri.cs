@@ -32,7 +32,8 @@ namespace EduLock.Tests
                 akis.ReadTimeout = 5000;
                 byte[] veri = Encoding.UTF8.GetBytes("LISANS?\n");
                 akis.Write(veri, 0, veri.Length);
-                return new StreamReader(akis, Encoding.UTF8).ReadLine()!;
+                // BOM ayıklanmaz: yanıt doğrudan "LISANS|" ile başlamalıdır.
+                return new StreamReader(akis, new UTF8Encoding(false), false).ReadLine()!;
             });
             Assert.True(Ui.Bekle(() => yanit.IsCompleted, 6000));
             return yanit.GetAwaiter().GetResult();

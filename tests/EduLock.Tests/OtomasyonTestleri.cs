@@ -68,6 +68,8 @@ namespace EduLock.Tests
                 Kayit(bugun, saat, "OKUL ÇIKIŞI", "", "TÜM OKUL", "1"),
                 Kayit(bugun, saat, "Ders", "Fizik", "9-C", "0"),
                 Kayit(dun, saat, "Ders", "Kimya", "9-C", "1"),
+                // Düz yazı alanlar da okunur; "Ders" ve "Evet" base64 gibi görünse de çözülmez.
+                string.Join("\t", "KAYIT", bugun, saat, "", "Ders", "Fizik", "10-A", "Evet"),
             });
         }
 
@@ -87,7 +89,7 @@ namespace EduLock.Tests
                 LockForm form = Ui.EkraniAc();
                 try
                 {
-                    Assert.True(Ui.Bekle(() => tahta9C.Satirlar.Count >= 2 && tahta10A.Satirlar.Count >= 1));
+                    Assert.True(Ui.Bekle(() => tahta9C.Satirlar.Count >= 2 && tahta10A.Satirlar.Count >= 2));
                     // Aynı dakikada zamanlayıcı yeniden baktığında tekrar gönderilmez.
                     Ui.Pompala(5500);
 
@@ -96,7 +98,11 @@ namespace EduLock.Tests
                     Assert.StartsWith("OTOMASYON|Ders|0|", satir9C.Single(s => s.StartsWith("OTOMASYON|Ders|")));
                     Assert.StartsWith("MATEMATIK DERSİ BAŞLAMIŞTIR\n", Mesaj(satir9C.Single(s => s.StartsWith("OTOMASYON|Ders|"))));
                     Assert.Equal("OKUL ÇIKIŞI\nİyi günler dileriz.", Mesaj(satir9C.Single(s => s.StartsWith("OTOMASYON|OKUL ÇIKIŞI|"))));
-                    Assert.Equal(new[] { satir9C.Single(s => s.StartsWith("OTOMASYON|OKUL ÇIKIŞI|")) }, tahta10A.Satirlar.ToArray());
+                    string[] satir10A = tahta10A.Satirlar.ToArray();
+                    Assert.Equal(2, satir10A.Length);
+                    Assert.Equal(satir9C.Single(s => s.StartsWith("OTOMASYON|OKUL ÇIKIŞI|")), satir10A[0]);
+                    Assert.StartsWith("OTOMASYON|Ders|0|", satir10A[1]);
+                    Assert.StartsWith("FIZIK DERSİ BAŞLAMIŞTIR\n", Mesaj(satir10A[1]));
                 }
                 finally { Ui.Kapat(form); }
             });

@@ -115,6 +115,8 @@ namespace EduLock.Tests
             using Diyaloglar d = new Diyaloglar();
             form.Close();
             Pompala(300);
+            // Kapanışta durdurulan dinleyici hata kutusu açmaz.
+            Assert.Empty(d.Mesajlar);
         }
     }
 
