@@ -292,13 +292,13 @@ namespace EduLock
             lblAltSaat = VipKartLabel(DateTime.Now.ToString("HH:mm"), true);
             lblAltTarih = VipKartLabel(DateTime.Now.ToString("dd MMMM yyyy dddd"), false);
             lblAltOkul = VipKartLabel(kolejAdi, true);
-            lblAltCihaz = VipKartLabel("Sınıf", false);
-            lblAltCihaz.ForeColor = Color.FromArgb(140, 185, 255);
-            lblAltCihazBaslik = VipKartLabel(TahtaGorunenAdiAl(), true);
+            lblAltCihazBaslik = VipKartLabel("Sınıf", false);
+            lblAltCihazBaslik.ForeColor = Color.FromArgb(140, 185, 255);
+            lblAltCihaz = VipKartLabel(TahtaGorunenAdiAl(), true);
 
             vipAltBar.Controls.AddRange(new Control[]
             {
-                panelAltAg, lblAltAg, panelAltSure, lblAltSure, lblAltSaat, lblAltTarih, lblAltOkul, lblAltCihaz, lblAltCihazBaslik
+                panelAltAg, lblAltAg, panelAltSure, lblAltSure, lblAltSaat, lblAltTarih, lblAltOkul, lblAltCihazBaslik, lblAltCihaz
             });
 
             AgDurumunuGuncelle();
@@ -331,17 +331,17 @@ namespace EduLock
             lblAltSaat.Bounds = alan[2];
             lblAltTarih.Bounds = alan[3];
             lblAltOkul.Bounds = alan[4];
-            lblAltCihaz.SetBounds(alan[5].X, 0, alan[5].Width, h / 2);
-            lblAltCihazBaslik.SetBounds(alan[5].X, h / 2 - 4, alan[5].Width, h / 2);
+            lblAltCihazBaslik.SetBounds(alan[5].X, 0, alan[5].Width, h / 2);
+            lblAltCihaz.SetBounds(alan[5].X, h / 2 - 4, alan[5].Width, h / 2);
 
-            foreach (Label lbl in new[] { lblAltAg, lblAltSure, lblAltSaat, lblAltTarih, lblAltOkul, lblAltCihazBaslik })
+            foreach (Label lbl in new[] { lblAltAg, lblAltSure, lblAltSaat, lblAltTarih, lblAltOkul, lblAltCihaz })
             {
                 FontuGuvenliAta(lbl, new Font("Segoe UI", Math.Max(10f, h * 0.24f), lbl == lblAltTarih ? FontStyle.Regular : FontStyle.Bold, GraphicsUnit.Pixel));
                 lbl.AutoEllipsis = true;
             }
 
-            FontuGuvenliAta(lblAltCihaz, new Font("Segoe UI", Math.Max(9f, h * 0.18f), FontStyle.Regular, GraphicsUnit.Pixel));
-            lblAltCihaz.TextAlign = ContentAlignment.BottomLeft;
+            FontuGuvenliAta(lblAltCihazBaslik, new Font("Segoe UI", Math.Max(9f, h * 0.18f), FontStyle.Regular, GraphicsUnit.Pixel));
+            lblAltCihazBaslik.TextAlign = ContentAlignment.BottomLeft;
         }
 
         private void SistemAktifSuresiniGuncelle()

@@ -106,7 +106,7 @@ namespace EduLock
         /// <summary>
         /// Varsayılan logodaki okul kısaltması: okul adındaki kelimelerin baş harfleri.
         /// </summary>
-        private string OkulLogoKoklerineAyriYazisi()
+        private string OkulKisaltmasiAl()
         {
             string[] kelimeler = (kolejAdi ?? "").Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             string kisa = string.Concat(kelimeler.Take(3).Select(k => k[0]));

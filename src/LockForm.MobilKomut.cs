@@ -104,10 +104,10 @@ namespace EduLock
                 g.DrawArc(halka3, 10, 10, logo.Width - 21, logo.Height - 21, 22, 185);
                 using Pen halka4 = new Pen(renkler[3], Math.Max(4f, 4f * olcek));
                 g.DrawArc(halka4, 10, 10, logo.Width - 21, logo.Height - 21, 185, 78);
-                using Font taksi = new Font("Segoe UI", Math.Max(5f, 5f * olcek), FontStyle.Bold);
+                using Font logoYaziFontu = new Font("Segoe UI", Math.Max(5f, 5f * olcek), FontStyle.Bold);
                 using SolidBrush siyahYazi = new SolidBrush(Color.FromArgb(5, 8, 18));
-                var oyun = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
-                g.DrawString((OkulLogoKoklerineAyriYazisi() + " EduLock").ToUpperInvariant(), taksi, siyahYazi, new PointF(merkez, 47 * olcek * 24 / 48f), oyun);
+                var ortaBicim = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
+                g.DrawString((OkulKisaltmasiAl() + " EduLock").ToUpperInvariant(), logoYaziFontu, siyahYazi, new PointF(merkez, 47 * olcek * 24 / 48f), ortaBicim);
             };
             panel.Controls.Add(logo);
 
@@ -338,9 +338,9 @@ namespace EduLock
                         if (p.Length >= 2) kayit[p[0].Trim()] = p[1];
                     }
                 }
-                kayit["OKUL"] = GenelAyarGuvenli(kolejAdi);
-                kayit["YONETICI"] = GenelAyarGuvenli(yoneticiSifresi);
-                kayit["ACIL"] = GenelAyarGuvenli(acilCikisSifresi);
+                kayit["OKUL"] = GenelAyarKodla(kolejAdi);
+                kayit["YONETICI"] = GenelAyarKodla(yoneticiSifresi);
+                kayit["ACIL"] = GenelAyarKodla(acilCikisSifresi);
                 using (StreamWriter yaz = new StreamWriter(GenelAyarDosyasi, false, Encoding.UTF8))
                 {
                     foreach (var item in kayit) yaz.WriteLine($"{item.Key}\t{item.Value}");
@@ -356,7 +356,7 @@ namespace EduLock
             catch { }
         }
 
-        static string GenelAyarGuvenli(string deger) => Convert.ToBase64String(Encoding.UTF8.GetBytes(deger ?? ""));
+        static string GenelAyarKodla(string deger) => Convert.ToBase64String(Encoding.UTF8.GetBytes(deger ?? ""));
 
         static string GenelAyarCoz(string deger)
         {

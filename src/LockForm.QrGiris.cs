@@ -26,7 +26,7 @@ namespace EduLock
                 var b = (Panel)s;
                 // Tag holds the colour to paint with. Before the first mouse enter or leave it is
                 // not a Color, so the normal colour is used.
-                Color c = b.Tag is Color g ? g : normal;
+                Color c = b.Tag is Color renk ? renk : normal;
                 e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
                 e.Graphics.PixelOffsetMode = PixelOffsetMode.HighQuality;
                 // The body is inset by 3 on the top and left and by 7 overall, which leaves room
@@ -160,7 +160,7 @@ namespace EduLock
             var scale = new UIProfile(1.25).getScale();
             // This follows the same point-to-pixel rule as MiniFont, but the scale upper bound
             // here is 1.08.
-            float VU(float v) { return Math.Clamp(v * 1.3333334f * Math.Clamp(scale, 0.86f, 1.08f), 10f, 34f); }
+            float FontPikseli(float v) { return Math.Clamp(v * 1.3333334f * Math.Clamp(scale, 0.86f, 1.08f), 10f, 34f); }
 
 
             int S(int v) { return Math.Max(1, (int)Math.Round(v * scale)); }
@@ -217,9 +217,9 @@ namespace EduLock
                 // The QR card is square, sized from the host's shorter side minus a margin and
                 // clamped to 145–255 scaled pixels. For a 300×200 host at scale 1 this gives
                 // min(300, 200) − 12 = 188.
-                int lado = Math.Min(qrHost.Width, qrHost.Height) - S(12);
-                lado = Math.Max(S(145), Math.Min(lado, S(255)));
-                qrKart.Size = new Size(lado, lado);
+                int kenarUzunlugu = Math.Min(qrHost.Width, qrHost.Height) - S(12);
+                kenarUzunlugu = Math.Max(S(145), Math.Min(kenarUzunlugu, S(255)));
+                qrKart.Size = new Size(kenarUzunlugu, kenarUzunlugu);
                 qrKart.Left = (qrHost.Width - qrKart.Width) / 2;
                 qrKart.Top = (qrHost.Height - qrKart.Height) / 2;
                 int qrIc = S(15);
@@ -298,7 +298,7 @@ namespace EduLock
                 int hucreYukseklik = Math.Min(S(46), kodPanel.Height - S(16));
                 int baslangicX = S(13);
                 int y = (kodPanel.Height - hucreYukseklik) / 2;
-                using var font = new Font("Segoe UI", VU(18), FontStyle.Bold, GraphicsUnit.Pixel);
+                using var font = new Font("Segoe UI", FontPikseli(18), FontStyle.Bold, GraphicsUnit.Pixel);
                 using var fg = new SolidBrush(Color.White);
                 using var fill = new SolidBrush(Color.FromArgb(40, 0, 55, 125));
                 using var cell = new Pen(Color.FromArgb(135, 0, 150, 255), S(1));
@@ -322,7 +322,7 @@ namespace EduLock
                 }
             };
 
-            Button Klavye(string text)
+            Button TusOlustur(string text)
             {
                 var b = new Button
                 {
@@ -334,7 +334,7 @@ namespace EduLock
                     Cursor = Cursors.Hand,
                     UseVisualStyleBackColor = false,
                     TabStop = false,
-                    Font = new Font("Segoe UI", Math.Clamp(VU(text == "SİL" || text == "GİRİŞ" ? 10.5f : 12.5f), text == "SİL" || text == "GİRİŞ" ? 15f : 17f, text == "SİL" || text == "GİRİŞ" ? 21f : 24f), FontStyle.Bold, GraphicsUnit.Pixel),
+                    Font = new Font("Segoe UI", Math.Clamp(FontPikseli(text == "SİL" || text == "GİRİŞ" ? 10.5f : 12.5f), text == "SİL" || text == "GİRİŞ" ? 15f : 17f, text == "SİL" || text == "GİRİŞ" ? 21f : 24f), FontStyle.Bold, GraphicsUnit.Pixel),
                     UseCompatibleTextRendering = true,
                     Padding = Padding.Empty
                 };
@@ -387,7 +387,7 @@ namespace EduLock
             for (int i = 0; i < liste.Length; i++)
             {
                 string deger = liste[i];
-                var tus = Klavye(deger);
+                var tus = TusOlustur(deger);
                 tus.Click += async (ss, ee) =>
                 {
                     if (deger == "SİL")

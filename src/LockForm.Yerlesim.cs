@@ -20,11 +20,11 @@ namespace EduLock
     {
         try
         {
-            string oldYerelArka = Path.Combine(AppContext.BaseDirectory, "arka_plan.png");
+            string yerelArkaPlan = Path.Combine(AppContext.BaseDirectory, "arka_plan.png");
             string secilenArka =
                 File.Exists(GorunumArkaPlanDosyasi)
                     ? GorunumArkaPlanDosyasi
-                    : oldYerelArka;
+                    : yerelArkaPlan;
 
             // With no file found, a theme colour is used instead: dark navy when ayarTemaKoyu is
             // true, otherwise a lighter blue.
@@ -79,11 +79,11 @@ namespace EduLock
         try
         {
             // The fallback is in the application folder, like the background's.
-            string oldYerelLogo = Path.Combine(AppContext.BaseDirectory, "logo.png");
+            string yerelLogo = Path.Combine(AppContext.BaseDirectory, "logo.png");
             string logoYolu =
                 File.Exists(GorunumLogoDosyasi)
                     ? GorunumLogoDosyasi
-                    : oldYerelLogo;
+                    : yerelLogo;
 
             if (!File.Exists(logoYolu))
             {
@@ -462,14 +462,14 @@ namespace EduLock
                     lblCihazAdiDeger.Text = className;
                 }
 
-                if (lblAltCihazBaslik != null)
-                {
-                    lblAltCihazBaslik.Text = className;
-                }
-
                 if (lblAltCihaz != null)
                 {
-                    lblAltCihaz.Text = "Sınıf";
+                    lblAltCihaz.Text = className;
+                }
+
+                if (lblAltCihazBaslik != null)
+                {
+                    lblAltCihazBaslik.Text = "Sınıf";
                 }
             }
             catch

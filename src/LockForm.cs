@@ -245,10 +245,10 @@ namespace EduLock
             {
                 int expand = S(i / 2);
                 Rectangle glow = new Rectangle(r.X + expand, r.Y + expand, Math.Max(1, r.Width - expand * 2), Math.Max(1, r.Height - expand * 2));
-                using (var gp = YuvarlakDikdortgen(glow, S(32)))
-                using (var gp2 = new Pen(Color.FromArgb(Math.Max(8, 42 - i * 2), i % 4 == 0 ? 0 : 95, i % 4 == 0 ? 185 : 85, 255), Math.Max(1, S(i))))
+                using (var glowYol = YuvarlakDikdortgen(glow, S(32)))
+                using (var glowKalem = new Pen(Color.FromArgb(Math.Max(8, 42 - i * 2), i % 4 == 0 ? 0 : 95, i % 4 == 0 ? 185 : 85, 255), Math.Max(1, S(i))))
                 {
-                    g.DrawPath(gp2, gp);
+                    g.DrawPath(glowKalem, glowYol);
                 }
             }
 

@@ -21,7 +21,7 @@ namespace EduLock.Tests
                 Assert.Equal(Screen.PrimaryScreen!.Bounds, form.Bounds);
                 foreach (string ad in new[] { "lblKolejAdi", "lblAltOkul" })
                     Assert.Equal("DENEME KOLEJI", Ozel.Al<Label>(form, ad).Text);
-                foreach (string ad in new[] { "lblVipCihazSag", "lblSinifAdi", "lblAltCihazBaslik" })
+                foreach (string ad in new[] { "lblVipCihazSag", "lblSinifAdi", "lblAltCihaz" })
                     Assert.Equal("9-C", Ozel.Al<Label>(form, ad).Text);
 
                 // Ağ durumu sabit yazı değil, makinenin durumu; alt bar da aynısını gösterir.

@@ -57,7 +57,7 @@ namespace EduLock.Tests
                 LockForm form = new LockForm();
                 try
                 {
-                    Assert.Equal("AFL", Ozel.Cagir(form, "OkulLogoKoklerineAyriYazisi"));
+                    Assert.Equal("AFL", Ozel.Cagir(form, "OkulKisaltmasiAl"));
                     Assert.Null(Ozel.Cagir(form, "OzelLogosuYukle"));
                 }
                 finally { form.Dispose(); }
