@@ -198,7 +198,7 @@ namespace EduLock
             string base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(mesaj));
             string komut = "OTOMASYON|" + tur + "|" + (sesli ? "1" : "0") + "|" + base64;
             bool tumOkul = string.IsNullOrWhiteSpace(hedefSinif) || hedefSinif.Equals("TÜM OKUL", StringComparison.OrdinalIgnoreCase) || hedefSinif.Equals("TUM OKUL", StringComparison.OrdinalIgnoreCase) || hedefSinif.Equals("*", StringComparison.OrdinalIgnoreCase);
-            var cihazlar = EduLockNetworkService.CihazlariGetir().Where(c => !string.IsNullOrWhiteSpace(c.Ip) && (tumOkul || SiniflarEslesiyor(c.CihazAdi, hedefSinif))).Select(c => new { Ip = c.Ip, CihazAdi = c.CihazAdi }).ToList();
+            var cihazlar = EduLockNetworkService.CihazlariGetir().Where(c => !string.IsNullOrWhiteSpace(c.Ip) && (tumOkul || SiniflarEslesiyor(c.CihazAdi, hedefSinif))).ToList();
             if (cihazlar.Count == 0) return;
             await Task.WhenAll(cihazlar.Select(c => OtomasyonKomutuGonderIp(c.Ip, komut)));
         }
@@ -341,7 +341,7 @@ namespace EduLock
             {
                 eduLockTrayIcon.Visible = false;
                 eduLockTrayIcon.Dispose();
-                eduLockTrayIcon = null!;
+                eduLockTrayIcon = null;
             }
 
             if (klavyeHook != IntPtr.Zero)

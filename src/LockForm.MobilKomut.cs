@@ -151,7 +151,7 @@ namespace EduLock
             panel.Controls.Add(kapat);
 
             Button kilitle = ModernControlButonu("🔒  KİLİTLE", Color.FromArgb(150, 16, 46), Color.FromArgb(65, 5, 22), Color.FromArgb(255, 45, 95), 26, 104, 214, 92);
-            Button gizle = ModernControlButonu("◉  GİZLE", Color.FromArgb(5, 66, 145), Color.FromArgb(3, 27, 75), Color.FromArgb(30, 180, 255), WM_SYSKEYDOWN, 104, 214, 92);
+            Button gizle = ModernControlButonu("◉  GİZLE", Color.FromArgb(5, 66, 145), Color.FromArgb(3, 27, 75), Color.FromArgb(30, 180, 255), 260, 104, 214, 92);
             panel.Controls.Add(kilitle);
             panel.Controls.Add(gizle);
 
@@ -221,12 +221,9 @@ namespace EduLock
                                     using (client)
                                     using (NetworkStream stream = client.GetStream())
                                     {
-                                        string? satirKomut;
-
                                         using (StreamReader reader = new StreamReader(stream, Encoding.UTF8))
                                         {
-                                            satirKomut = await reader.ReadLineAsync();
-                                            string komut = satirKomut ?? "";
+                                            string komut = await reader.ReadLineAsync() ?? "";
                                             if (string.IsNullOrWhiteSpace(komut))
                                             {
                                                 byte[] buffer = new byte[4096];

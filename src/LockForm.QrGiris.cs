@@ -11,8 +11,6 @@ using System.Security.Cryptography;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using WinFormsTimer = System.Windows.Forms.Timer;
-using QrTimer = System.Windows.Forms.Timer;
 
 namespace EduLock
 {
