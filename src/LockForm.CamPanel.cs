@@ -12,7 +12,7 @@ namespace EduLock
 {
     public partial class LockForm : Form
     {
-        // --- 1. ANA PANELI VE ICINDEKILERI OLUSTUR ---
+        // --- ANA PANELI VE ICINDEKILERI OLUSTUR ---
         private void CamPanelOlustur()
         {
             // The guard makes a second call a no-op, so the panel and its labels are never built

@@ -26,7 +26,7 @@ namespace EduLock
                 int cx = w / 2;
                 int cy = h / 2;
                 // The outer radius leaves a 6 px margin inside the shorter side, and it is never
-                // below 8. For a 60x40 panel, R3 = 20 - 6 = 14, R2 = 5 and R1 = 4 after clamping.
+                // below 8. For a 60x40 panel, R3 = 20 - 6 = 14, R2 = 6 and R1 = 4 after clamping.
                 int R3 = Math.Max(8, (Math.Min(w, h) / 2) - 6);
                 int R2 = Math.Max(6, R3 - 9);
                 int R1 = Math.Max(4, R2 - 8);
